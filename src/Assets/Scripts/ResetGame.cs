@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class ResetGame : MonoBehaviour
+{
+    public ResetGame()
+    {
+    }
+
+    private void Start()
+    {
+        PlayerPrefs.SetInt("_CUR_LEVEL_NUM",1);
+    }
+
+    private void Update()
+    {
+    }
+}
