@@ -1,0 +1,12 @@
+public enum ActionType {
+	Idle,
+	Walk,
+	Jump,
+	Fall,
+	Slide,
+	Float,
+	Attack,
+	Die,
+	DieLaser,
+	DieFire
+}

@@ -1,0 +1,5 @@
+public enum MusicType {
+	None,
+	Menu,
+	Stage
+}

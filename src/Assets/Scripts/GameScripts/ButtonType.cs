@@ -1,0 +1,9 @@
+public enum ButtonType
+{
+	None,
+	BasicShip,
+	GunShip,
+	MissileShip,
+	Advanced,
+	Exit
+}

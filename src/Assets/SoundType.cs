@@ -1,0 +1,12 @@
+public enum SoundType {
+	Hit,
+	Shoot,
+	Laser,
+	Explode,
+	Missile,
+	Beep,
+	Sexy,
+	No,
+	End,
+	Charge
+}

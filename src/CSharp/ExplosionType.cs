@@ -1,0 +1,10 @@
+public enum ExplosionType
+{
+	GoodShip,
+	EvilShip,
+	Acid,
+	LaserBig,
+	Missle,
+	PhotonTorpedo,
+	DeathStar
+}

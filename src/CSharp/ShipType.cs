@@ -1,0 +1,14 @@
+public enum ShipType
+{
+	AlliedFighter,
+	AlliedGunShip,
+	AlliedMissileCarrier,
+	AlliedBattleShip,
+	AxisFighter,
+	AxisGunShip,
+	AxisBomber,
+	AxisBigBomber,
+	AxisBattleShip,
+	AxisBattleFortress,
+	AxisDeathstar
+}
