@@ -100,25 +100,25 @@ public static class Scenes
 		spikes.switchedOnTrigger = deathSpikes;
 		Switch(Zone("SpikesZone", "Spikes", 2, 18, -22, -16), spikes.gameObject);
 
-		var door = Block("Door", 9, 32, 36, -22, -10);
+		var door = Block("Door", 9, 28, 32, -22, -10);
 		Add<Trap>(door);
 		var button = Add<Trap>(Place(new GameObject("PressureButton"), 24, -21));
 		button.isButton = true;
 		button.switchedOnTrigger = door;
 
-		Zone("ElevatorEnter", "ElevatorEnter", 44, 52, -22, -10);
-		var elevator = Zone("Elevator", "Elevator", 44, 52, -22, -10);
+		Zone("ElevatorEnter", "ElevatorEnter", 38, 46, -22, -10);
+		var elevator = Zone("Elevator", "Elevator", 38, 46, -22, -10);
 		Add<Trap>(elevator).disableIfNoEnemies = true;
 
-		var turret = Body("Turret", 0, 62, -18, 0, 6, 8);
+		var turret = Body("Turret", 0, 54, -18, 0, 6, 8);
 		var gun = Add<Trap>(turret);
 		gun.canFire = true;
 		gun.raiseSelf = true;
 		gun.raiseAmount = 4;
 		gun.fireDirection = Vector3.right;
 		gun.firePoint = Vector3.zero;
-		Switch(Zone("TurretZone", "Turret", 66, 76, -22, -10), turret);
-		Zone("LaserTrip", "DeathLaser", 78, 82, -6, -2).transform.parent = turret.transform;
+		Switch(Zone("TurretZone", "Turret", 58, 66, -22, -10), turret);
+		Zone("LaserTrip", "DeathLaser", 68, 72, -6, -2).transform.parent = turret.transform;
 
 		var alarm = Add<Trap>(Place(new GameObject("Alarm"), -40, 10));
 		alarm.enableIfNoEnemies = true;

@@ -191,7 +191,7 @@ public class Map : MonoBehaviour
 		resetLevel = true;
 		PlayerPrefs.SetInt("_CUR_LEVEL_NUM", levelNum );
 
-		Application.LoadLevel(levelNum);
+		Application.LoadLevel(levelNum+1);
 	}
 	
 	public static void ReTryLevel()
@@ -212,7 +212,7 @@ public class Map : MonoBehaviour
 		else return false;
 
 		resetLevel = false;
-		PlayerPrefs.SetInt("_CUR_LEVEL_NUM", levelNum+1 );
+		PlayerPrefs.SetInt("_CUR_LEVEL_NUM", levelNum );
 
 		Application.LoadLevel(levelNum+1);
 		return true;
@@ -409,7 +409,7 @@ public class Map : MonoBehaviour
 					else debri = (GameObject)Instantiate(instance.prefabDebriEvilShip2, pos+offset * UnityEngine.Random.value * 2, Quaternion.identity);
 				}
 				
-				debri.SendMessage("Setup", offset);
+				(debri.GetComponent(typeof(Debri)) as Debri).Setup(instance.spriteManagerEntities, instance.particlesSmokePuffs, 0.04f, 2, 3, offset);
 			}
 			instance.particlesBubblesBig.transform.position = pos;
 			instance.particlesBubblesBig.Emit((int)(magnitude / 16));
@@ -435,7 +435,7 @@ public class Map : MonoBehaviour
 					pos+offset * UnityEngine.Random.value * 2, 
 					Quaternion.identity);
 				
-				debri.SendMessage("Setup", offset);
+				(debri.GetComponent(typeof(ExplosionWisp)) as ExplosionWisp).Setup(instance.particlesSmoke, 0.04f, 2, 0.5f, offset, 1);
 			}
 			
 			

@@ -36,6 +36,7 @@ public class MainMenu : MonoBehaviour
 			names = new List<string>();
 			scores = new List<int>();
 			ClearScores();
+			PlayerPrefs.SetInt("Key", key);
 		}
 	}
 
