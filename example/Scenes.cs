@@ -106,19 +106,19 @@ public static class Scenes
 		button.isButton = true;
 		button.switchedOnTrigger = door;
 
-		Zone("ElevatorEnter", "ElevatorEnter", 38, 46, -22, -10);
-		var elevator = Zone("Elevator", "Elevator", 38, 46, -22, -10);
+		Zone("ElevatorEnter", "ElevatorEnter", 66, 74, -22, -10);
+		var elevator = Zone("Elevator", "Elevator", 66, 74, -22, -10);
 		Add<Trap>(elevator).disableIfNoEnemies = true;
 
-		var turret = Body("Turret", 0, 54, -18, 0, 6, 8);
+		var turret = Body("Turret", 0, 44, -18, 0, 6, 8);
 		var gun = Add<Trap>(turret);
 		gun.canFire = true;
 		gun.raiseSelf = true;
 		gun.raiseAmount = 4;
 		gun.fireDirection = Vector3.right;
 		gun.firePoint = Vector3.zero;
-		Switch(Zone("TurretZone", "Turret", 58, 66, -22, -10), turret);
-		Zone("LaserTrip", "DeathLaser", 68, 72, -6, -2).transform.parent = turret.transform;
+		Switch(Zone("TurretZone", "Turret", 50, 56, -22, -10), turret);
+		Zone("LaserTrip", "DeathLaser", 58, 62, -6, -2).transform.parent = turret.transform;
 
 		var alarm = Add<Trap>(Place(new GameObject("Alarm"), -40, 10));
 		alarm.enableIfNoEnemies = true;
