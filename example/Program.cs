@@ -91,8 +91,9 @@ public static class Program
 		Console.WriteLine($"  scene {Engine.scene} {Engine.sceneName}, frames {first}-{Engine.frame}, time scale {Time.timeScale}");
 		foreach (var draw in Engine.drawn.GroupBy(d => d.what))
 			Console.WriteLine($"  drawn: {draw.Key} in {draw.Select(d => d.frame).Distinct().Count()} of {frames} frames");
+		var player = UnityEngine.Object.FindObjectOfType<Player>();
 		foreach (var text in UnityEngine.Object.FindObjectsOfType(typeof(GUIText)).Cast<GUIText>().Where(t => t.text != ""))
-			Console.WriteLine($"  text: {text.name} \"{text.text}\"");
+			Console.WriteLine($"  text: {text.name} \"{text.text}\"" + (player == null ? "" : player.tooltipMaterial.GetColor("_Color").g > 0 ? " in green" : " in red"));
 		foreach (var sound in Engine.sounds.GroupBy(s => s))
 			Console.WriteLine($"  sound: {sound.Key}" + (sound.Count() > 1 ? $" ({sound.Count()} times)" : ""));
 		foreach (var emitter in Engine.emitted)
@@ -107,7 +108,9 @@ public static class Program
 		foreach (var o in Scenes.watched)
 		{
 			var trap = o.GetComponent<Trap>();
-			Console.WriteLine($"  {o.name}: {(o.active ? "active" : "inactive")}" + (trap == null ? "" : trap.switchedOn ? ", on" : ", off"));
+			var button = o.GetComponent<Button>();
+			Console.WriteLine($"  {o.name}: {(o.active ? "active" : "inactive")}" + (trap == null ? "" : trap.switchedOn ? ", on" : ", off")
+				+ (button == null ? "" : button.isEnabled ? ", lit" : ", greyed"));
 		}
 		foreach (var ship in UnityEngine.Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().Where(c => c.gameObject.layer == 15))
 			Console.WriteLine($"  ship {ship.name} at {ship.transform.position}");

@@ -76,7 +76,7 @@ public static class Scenes
 		player.draggingLine = Add<LineRenderer>(new GameObject("DraggingLine"));
 		var fire = Prefab("Fire");
 		fire.tag = "DeathFire";
-		Box(fire, 6, 10, true);
+		Box(fire, 8, 16, true);
 		player.prefabFire = Add<Fire>(fire);
 		Add<GUIText>(new GameObject("Tooltip"));
 		Add<InputField>(new GameObject("Console"));
@@ -132,7 +132,7 @@ public static class Scenes
 		var background = new GameObject("Background");
 		Add<MeshRenderer>(background);
 		Add<ScrollingTexture>(background);
-		watched.AddRange(new[] { deathSpikes, door, elevator, turret, alarm.gameObject });
+		watched.AddRange(new[] { deathSpikes, door, elevator, turret, alarm.gameObject, warpButton });
 	}
 
 	// adds the component, its empty clips, textures and materials filled with blanks named after their fields

@@ -513,7 +513,7 @@ namespace UnityEngine
 				body.SendMessage("OnTriggerEnter", trigger, SendMessageOptions.DontRequireReceiver);
 				trigger.SendMessage("OnTriggerEnter", body, SendMessageOptions.DontRequireReceiver);
 			}
-			foreach (var (body, trigger) in contacts.Except(now).Where(p => p.body.gameObject.active && p.trigger.gameObject.active && !p.trigger.gameObject.gone))
+			foreach (var (body, trigger) in contacts.Except(now).Where(p => Engine.Live().Contains(p.body.gameObject) && Engine.Live().Contains(p.trigger.gameObject)))
 			{
 				body.SendMessage("OnTriggerExit", trigger, SendMessageOptions.DontRequireReceiver);
 				trigger.SendMessage("OnTriggerExit", body, SendMessageOptions.DontRequireReceiver);
@@ -582,6 +582,7 @@ namespace UnityEngine
 
 		public static void LoadLevel(int index)
 		{
+			pending = -1;
 			foreach (var o in objects.Where(o => !Root(o).kept).ToList()) Unload(o);
 			objects.RemoveAll(o => o.gone);
 			scene = index;

@@ -57,7 +57,9 @@ public class Sound : MonoBehaviour {
 	public static void SoundOn () {
 		PlayerPrefs.SetInt("soundon", 2 );		
 		soundOn = true;
-		PlayMusic(levelMusicType);
+		MusicType type = levelMusicType;
+		levelMusicType = MusicType.None;
+		PlayMusic(type);
 	}
 
 	public static void SoundOff () {
