@@ -85,7 +85,7 @@ public static class Scenes
 		var guard = Body("Guard", 10, -28, -14, 0, 6, 16);
 		Add<Character>(guard).evil = true;
 		var enemy = Add<Enemy>(guard);
-		enemy.movementRadius = 4;
+		enemy.movementRadius = 12;
 		enemy.resetPosition = true;
 		Add<Prop>(Body("PotPlant", 9, -72, -17, 15, 10, 10));
 		Add<Prop>(Body("Crate", 9, -8, -17, 15, 10, 10));

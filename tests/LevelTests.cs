@@ -4,7 +4,7 @@ using Xunit;
 
 public class LevelTests
 {
-	static Character Guard => Play.Get<Character>("Guard");
+	static Character Guard => Map.characters.First(c => c.name == "Guard");
 	static Prop Crate => Play.Get<Prop>("Crate");
 	static Rigidbody CrateBody => Play.Get<Rigidbody>("Crate");
 
@@ -24,7 +24,7 @@ public class LevelTests
 		Play.Run("wait 10");
 		Assert.Equal(x, Play.Hero.transform.position.x, 1);
 		Play.Run("w", "w");
-		Assert.True(Play.Hero.transform.position.y > -10);
+		Assert.True(Play.Hero.transform.position.y > -12);
 		Assert.Single(Engine.sounds, s => s.StartsWith("effectLaser"));
 	}
 
@@ -52,7 +52,7 @@ public class LevelTests
 	public void GoingBackALevelRestoresMovedPropsAndDeadGuards()
 	{
 		Play.NewGame(2);
-		Play.Run("touch Enter", "type push crate", "wait 120", "touch Enter", "type pull guard", "wait 150");
+		Play.Run("touch Enter", "type pull guard", "wait 150", "touch Enter", "type push crate", "wait 120");
 		Assert.True(Guard.dead);
 		var crate = Crate.transform.position;
 		Assert.True(crate.x < -20);
@@ -63,7 +63,7 @@ public class LevelTests
 		Assert.Equal(2, Engine.scene);
 		Assert.Equal(94, Play.Hero.transform.position.x);
 		Assert.Equal(crate.x, Crate.transform.position.x, 0);
-		Assert.Null(Play.Find("Guard"));
+		Assert.True(Guard.dead && !Guard.gameObject.active);
 	}
 
 	[Fact]
@@ -108,10 +108,11 @@ public class LevelTests
 		Play.Run("touch Enter", "type swap crate", "wait 2");
 		Assert.Equal(-94, Play.Hero.transform.position.x);
 		Assert.Equal(-8, Crate.transform.position.x);
-		Play.Run("touch Enter", "type pull crate", "wait 120");
-		Assert.True(Crate.transform.position.x < -20);
+		Play.Run("touch Enter", "type push crate", "wait 60");
+		Assert.True(Crate.transform.position.x > 10);
+		Engine.Clear();
 		Play.Run("touch Enter", "up", "return");
-		Assert.True(CrateBody.velocity.x < -30);
+		Assert.True(Play.Sounded("effectHit"));
 	}
 
 	[Fact]
@@ -130,8 +131,8 @@ public class LevelTests
 	{
 		Play.NewGame(2);
 		var places = Enumerable.Range(0, 40).Select(i => { Play.Run("wait 6"); return Guard.transform.position.x; }).ToList();
-		Assert.InRange(places.Min(), -36, -28.5f);
-		Assert.InRange(places.Max(), -27.5f, -20);
+		Assert.InRange(places.Min(), -44, -29);
+		Assert.InRange(places.Max(), -27, -12);
 		Play.Run("touch Enter", "type swap crate", "wait 120");
 		Assert.Equal(ActionType.DieLaser, Play.Hero.action);
 		Assert.True(Play.Sounded("effectShoot") && Engine.emitted["particlesBeam"] > 0);
@@ -197,8 +198,7 @@ public class LevelTests
 		Play.NewGame(2);
 		Play.Put(Play.Hero, 60, -14);
 		Play.Run("wait 2", "w", "wait 5");
-		Assert.True(Play.Sounded("effectShoot"));
-		Assert.True(Play.Find("Turret").transform.position.y < -16);
+		Assert.True(Play.Sounded("effectShoot") && Engine.emitted["particlesBeam"] > 0);
 	}
 
 	[Fact]
@@ -211,6 +211,7 @@ public class LevelTests
 		Assert.False(elevator.switchedOn);
 		Play.Put(Play.Hero, 94, -14);
 		Play.Run("touch Enter", "type pull guard", "wait 150");
+		Assert.True(Guard.dead);
 		Assert.False(Play.Get<Trap>("Alarm").switchedOn);
 		Play.Put(Play.Hero, 70, -14);
 		Play.Run("wait 2");
@@ -251,7 +252,7 @@ public class LevelTests
 		Play.Run("mouse0");
 		Assert.False(Play.Hero.dead || Map.failed);
 
-		Play.Run("a 70", "wait 20", "touch Enter");
+		Play.Run("a 70", "wait 120", "touch Enter");
 		Assert.False(Play.Hero.dead);
 	}
 

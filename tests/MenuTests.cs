@@ -43,10 +43,12 @@ public class MenuTests
 	[Fact]
 	public void IntroResetsTheLevelNumberAndTildeLoadsItsNextLevel()
 	{
-		Play.NewGame(1);
+		Play.NewGame(0);
 		PlayerPrefs.SetInt("_CUR_LEVEL_NUM", 3);
 		Play.Run("~");
+		Assert.Equal(1, Engine.scene);
 		Assert.Equal(1, PlayerPrefs.GetInt("_CUR_LEVEL_NUM"));
+		Play.Run("~");
 		Assert.Equal(2, Engine.scene);
 	}
 

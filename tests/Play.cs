@@ -20,6 +20,7 @@ public static class Play
 		foreach (var (name, value) in new (string, object)[] { ("levelNum", 1), ("resetLevel", true), ("playerStartSide", 0f), ("levelData", null) })
 			typeof(Map).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 		Engine.LoadLevel(scene);
+		Engine.Step();
 		Engine.Clear();
 	}
 
