@@ -55,10 +55,10 @@ public static class Program
 				Frames(Count(words, 1));
 				break;
 			case "type":
-				// submits the text in the console's input field, as Return does
+				// submits the text in the console's input field, as Return does, when the field has the focus
 				var field = UnityEngine.Object.FindObjectOfType<InputField>();
 				string text = line.Substring(4).Trim();
-				if (field != null)
+				if (field != null && field.isFocused)
 				{
 					field.text = text;
 					field.onEndEdit.Invoke(text);
