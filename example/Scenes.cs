@@ -32,7 +32,7 @@ public static class Scenes
 			Add<ResetGame>(intro);
 		});
 		Engine.AddScene("Level1", () => Level(-1, 2, 2, 1, null));
-		Engine.AddScene("Level2", () => Level(1, -1, 1, -1, "push#pull"));
+		Engine.AddScene("Level2", () => Level(1, -1, 1, -1, "push#pull#burn"));
 	}
 
 	static void SoundObject() => Add<Sound>(new GameObject("Sound"));
