@@ -297,7 +297,7 @@ public class LevelTests
 		Play.Run("wait 180");
 		Assert.Empty(Play.All<Debri>());
 		Assert.Empty(Play.All<ExplosionWisp>());
-		Assert.Empty(Engine.logs.Where(l => l.StartsWith("Error")));
+		Assert.DoesNotContain(Engine.logs, l => l.StartsWith("Error"));
 	}
 
 	[Fact]
