@@ -513,7 +513,7 @@ namespace UnityEngine
 				body.SendMessage("OnTriggerEnter", trigger, SendMessageOptions.DontRequireReceiver);
 				trigger.SendMessage("OnTriggerEnter", body, SendMessageOptions.DontRequireReceiver);
 			}
-			foreach (var (body, trigger) in contacts.Except(now).Where(p => Engine.Live().Contains(p.body.gameObject) && Engine.Live().Contains(p.trigger.gameObject)))
+			foreach (var (body, trigger) in contacts.Except(now).Where(p => all.Contains(p.body) && all.Contains(p.trigger)))
 			{
 				body.SendMessage("OnTriggerExit", trigger, SendMessageOptions.DontRequireReceiver);
 				trigger.SendMessage("OnTriggerExit", body, SendMessageOptions.DontRequireReceiver);
@@ -543,7 +543,7 @@ namespace UnityEngine
 	// The host's side of the engine: scenes, frames, input and what the frames showed.
 	public static class Engine
 	{
-		public const float frameTime = 1 / 60f;
+		const float frameTime = 1 / 60f;
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<(string name, System.Action build)> scenes = new List<(string, System.Action)>();
 		internal static readonly List<Object> destroyed = new List<Object>();
