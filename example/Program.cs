@@ -51,6 +51,16 @@ public static class Program
 				Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]));
 				Frames(1);
 				break;
+			case "drag":
+				// Fire1 pressed at the first point, held while the mouse moves to the second, released there
+				Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]));
+				Engine.held.Add("mouse0");
+				Frames(1);
+				Input.mousePosition = new Vector3(float.Parse(words[3]), float.Parse(words[4]));
+				Frames(1);
+				Engine.held.Remove("mouse0");
+				Frames(1);
+				break;
 			case "wait":
 				Frames(Count(words, 1));
 				break;

@@ -64,6 +64,7 @@ public static class Scenes
 		map.prefabExplosionWisp = Prefab("ExplosionWisp");
 		Add<ExplosionWisp>(map.prefabExplosionWisp);
 		map.prefabShipAlliedFighter = Prefab("Fighter");
+		Add<Ship>(map.prefabShipAlliedFighter);
 		map.prefabShipAlliedFighter.layer = 15;
 		Box(map.prefabShipAlliedFighter, 6, 6, true);
 

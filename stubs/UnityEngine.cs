@@ -549,7 +549,7 @@ namespace UnityEngine
 		internal static readonly List<Object> destroyed = new List<Object>();
 		internal static int pending = -1;
 		internal static bool building;
-		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+		static readonly Dictionary<(Type, string, string), MethodInfo> methods = new Dictionary<(Type, string, string), MethodInfo>();
 
 		public static int scene { get; private set; } = -1;
 		public static string sceneName => scenes[scene].name;
@@ -655,15 +655,16 @@ namespace UnityEngine
 		// calls the method of that name, public or private, that takes these arguments; false if there is none
 		internal static bool Call(MonoBehaviour b, string name, params object[] args)
 		{
-			var key = (b.GetType(), name, args.Length);
+			var key = (b.GetType(), name, string.Join(",", args.Select(a => a?.GetType().FullName)));
 			if (!methods.TryGetValue(key, out var method))
 			{
 				for (var type = b.GetType(); method == null && type != typeof(MonoBehaviour); type = type.BaseType)
 					method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
+						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length
+							&& m.GetParameters().Zip(args, (p, a) => a == null || p.ParameterType.IsInstanceOfType(a)).All(ok => ok));
 				methods[key] = method;
 			}
-			if (method == null || !method.GetParameters().Zip(args, (p, a) => a == null || p.ParameterType.IsInstanceOfType(a)).All(ok => ok))
+			if (method == null)
 				return false;
 			try
 			{

@@ -321,10 +321,13 @@ public class LevelTests
 		for (int i = 0; i < 9; i++) Play.Run("mouse0");
 		Assert.False(button.isEnabled);
 
-		Play.Run("mouse 640 276");
-		Play.Frame("mouse0");
-		Input.mousePosition = new Vector3(700, 300);
-		Play.Run("wait 2");
-		Assert.Contains("Error: SendMessage SetDestination has no receiver on Fighter(Clone)", Engine.logs);
+		Play.Run("drag 640 276 800 400", "wait 120");
+		var point = Play.Get<Camera>("Camera").ScreenToWorldPoint(new Vector3(800, 400, 100));
+		Assert.Contains(Play.All<Ship>(), ship => (ship.transform.position - point).magnitude < 0.01f);
+		// a drag that ends on another ship sends the dragged one after it
+		Play.Run("drag 640 276 800 400", "drag 800 400 500 200", "wait 200");
+		point = Play.Get<Camera>("Camera").ScreenToWorldPoint(new Vector3(500, 200, 100));
+		Assert.Equal(2, Play.All<Ship>().Count(ship => (ship.transform.position - point).magnitude < 0.01f));
+		Assert.DoesNotContain(Engine.logs, log => log.StartsWith("Error"));
 	}
 }
