@@ -536,6 +536,7 @@ namespace UnityEngine
 			{
 				box.transform.position += Vector3.up * (overlapY * Mathf.Sign(gap.y));
 				if (v.y * gap.y < 0) body.velocity = new Vector3(v.x, 0, v.z);
+				if (gap.y > 0) body.angularVelocity = Vector3.zero; // resting on the block, it stops turning
 			}
 		}
 	}

@@ -224,8 +224,11 @@ public class LevelTests
 		Play.NewGame(2);
 		Play.Run("touch Enter", "type push crate", "wait 20");
 		Assert.True(Crate.transform.position.x < -20);
-		Assert.NotEqual(0, Crate.transform.eulerAngles.z);
-		Play.Run("wait 240");
+		float angle = Crate.transform.eulerAngles.z;
+		Assert.NotEqual(0, angle);
+		Play.Run("wait 5");
+		Assert.Equal(angle, Crate.transform.eulerAngles.z);
+		Play.Run("wait 235");
 		Assert.InRange(Crate.transform.position.x, -62, -44);
 		Assert.InRange(Crate.transform.position.y, -27, -18);
 	}
