@@ -388,7 +388,7 @@ public class Map : MonoBehaviour
 		if(type == ExplosionType.GoodShip || type == ExplosionType.EvilShip)
 		{
 			float angle = UnityEngine.Random.value * Mathf.PI;
-			int count = UnityEngine.Random.Range(2,3);
+			int count = UnityEngine.Random.Range(2,4);
 			if(magnitude > 300) 
 			{
 				if(magnitude > 600) count += 2;

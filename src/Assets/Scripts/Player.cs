@@ -401,6 +401,7 @@ public class Player : MonoBehaviour
         {
             commandNumber--;
             consoleString= commandsList[commandNumber];
+            mInputField.text = consoleString;
         }
     }
     bool CanUse(string strCmd)

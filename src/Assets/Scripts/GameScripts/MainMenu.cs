@@ -111,6 +111,11 @@ public class MainMenu : MonoBehaviour
 				{
 					scores.Insert(i, score);
 					names.Insert(i, name);
+					if (scores.Count > 16)
+					{
+						scores.RemoveAt(16);
+						names.RemoveAt(16);
+					}
 					inserted = true;
 					break;
 				}

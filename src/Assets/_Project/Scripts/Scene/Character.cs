@@ -238,11 +238,11 @@ public class Character : MonoBehaviour {
 			int step = spriteDie;
 			sprite.lowerLeftUV = spriteManager.PixelCoordToUVCoord(step*spritePixels, (spriteDieRow+1)*spritePixels);
 		} else if (action == ActionType.DieLaser) {
-			int step = spriteDieLaser + Mathf.Clamp(frame,0,spriteDieLaserFrames);
-			sprite.lowerLeftUV = spriteManager.PixelCoordToUVCoord(step*spritePixels, (spriteDieRow+1)*spritePixels);
+			int step = spriteDieLaser + Mathf.Clamp(frame,0,spriteDieLaserFrames-1);
+			sprite.lowerLeftUV = spriteManager.PixelCoordToUVCoord(step*spritePixels, (spriteDieLaserRow+1)*spritePixels);
 		} else if (action == ActionType.DieFire) {
-			int step = spriteDieFire + Mathf.Clamp(frame,0,spriteDieFireFrames);
-			sprite.lowerLeftUV = spriteManager.PixelCoordToUVCoord(step*spritePixels, (spriteDieRow+1)*spritePixels);
+			int step = spriteDieFire + Mathf.Clamp(frame,0,spriteDieFireFrames-1);
+			sprite.lowerLeftUV = spriteManager.PixelCoordToUVCoord(step*spritePixels, (spriteDieFireRow+1)*spritePixels);
 		} else if (action == ActionType.Jump) {
 			int step = spriteJump + frame % spriteJumpFrames;
 			sprite.lowerLeftUV = spriteManager.PixelCoordToUVCoord(step*spritePixels, (spriteJumpRow+1)*spritePixels);
@@ -385,7 +385,7 @@ public class Character : MonoBehaviour {
 		Sound.PlaySound(SoundType.No, 0.4f);
 		body.velocity = direction;
 		dead = true;
-		Player.canUseElevator = false;
+		if (!evil) Player.canUseElevator = false;
 		action = ActionType.Die;
 		frame = 0;	
 		counter = -0.2f;	
@@ -397,7 +397,7 @@ public class Character : MonoBehaviour {
 		Sound.PlaySound(SoundType.Missile, 0.4f);
 		body.velocity = direction;
 		dead = true;
-		Player.canUseElevator = false;
+		if (!evil) Player.canUseElevator = false;
 		action = ActionType.DieFire;
 		frame = 0;	
 		counter = -0.2f;
@@ -407,7 +407,7 @@ public class Character : MonoBehaviour {
 	public void DamageLaser(Vector3 direction) {
 		body.velocity = direction;
 		dead = true;
-		Player.canUseElevator = false;
+		if (!evil) Player.canUseElevator = false;
 		action = ActionType.DieLaser;
 		frame = 0;	
 		counter = -0.2f;
@@ -472,7 +472,7 @@ public class Character : MonoBehaviour {
 		} else if ((other.CompareTag("Turret")) && (dead == false) && (!evil)) {		
 			other.SendMessage("Switch",true);
 			other.SendMessage("ActivateTurret", this);
-		} else if (other.CompareTag("ElevatorEnter")) {			
+		} else if ((other.CompareTag("ElevatorEnter")) && (!evil)) {			
 			if (dead == false) Player.canUseElevator = true;
 		}
 	}
@@ -480,7 +480,7 @@ public class Character : MonoBehaviour {
 	void OnTriggerExit(Collider other) {
 		if (other.CompareTag("Spikes")) {			
 			if (dead == false) other.SendMessage("Switch",false);			
-		} else if (other.CompareTag("ElevatorEnter")) {					
+		} else if ((other.CompareTag("ElevatorEnter")) && (!evil)) {					
 			Player.canUseElevator = false;
 		} else if ((other.CompareTag("Turret")) && (dead == false) && (!evil)) {		
 			other.SendMessage("Switch",false);
