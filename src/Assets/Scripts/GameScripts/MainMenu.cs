@@ -24,7 +24,7 @@ public class MainMenu : MonoBehaviour
 
 	private void Awake()
 	{
-		if (PlayerPrefs.GetInt("Key") == key) // 2
+		if (PlayerPrefs.GetInt("Key") == key)
 		{
 			nameText = PlayerPrefs.GetString("LastName");
 			scores = GetScores();

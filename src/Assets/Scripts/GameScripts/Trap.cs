@@ -41,8 +41,8 @@ public class Trap : MonoBehaviour
 
 	private void Awake()
 	{
-		groundLayer = (LayerMask)512; // 9;
-		playerLayer = (LayerMask)1024; // 10;
+		groundLayer = 1 << 9;
+		playerLayer = 1 << 10;
 	}
 
 	// use this for initialization
