@@ -69,30 +69,30 @@ public class MainMenu : MonoBehaviour
 
 	private static List<string> GetNames()
 	{
-		List<string> i = new List<string>();
+		List<string> savedNames = new List<string>();
 
 		for (int j = 0; j < 16; j++)
 		{
 			if (PlayerPrefs.GetInt("Score" + j) > 0)
 			{
-				i.Add(PlayerPrefs.GetString("Name" + j));
+				savedNames.Add(PlayerPrefs.GetString("Name" + j));
 			}
 		}
 
-		return i;
+		return savedNames;
 	}
 
 	private static List<int> GetScores()
 	{
-		List<int> i = new List<int>();
+		List<int> savedScores = new List<int>();
 		for (int j = 0; j < 16; j++)
 		{
 			if (PlayerPrefs.GetInt("Score" + j) > 0)
 			{
-				i.Add(PlayerPrefs.GetInt("Score" + j));
+				savedScores.Add(PlayerPrefs.GetInt("Score" + j));
 			}
 		}
-		return i;
+		return savedScores;
 	}
 
 	public static void InsertScore(string name, int score)

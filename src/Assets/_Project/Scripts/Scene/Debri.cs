@@ -18,7 +18,7 @@ public class Debri : MonoBehaviour {
 	
 	Vector3 velocity;
 	float angularVelocity = 90;
-	float a = 0;
+	float angle = 0;
 	
 	float life = 3;
 	
@@ -36,8 +36,8 @@ public class Debri : MonoBehaviour {
 			} 
 		}
 		
-		a+=angularVelocity * deltaTime;
-		transform.eulerAngles = new Vector3(0,0,a);
+		angle+=angularVelocity * deltaTime;
+		transform.eulerAngles = new Vector3(0,0,angle);
 		transform.position += velocity * deltaTime;
 		velocity *= 1-deltaTime;
 		sprite.Transform();
@@ -63,7 +63,7 @@ public class Debri : MonoBehaviour {
 			this.life = life;
 			this.velocity = velocity;
 			angularVelocity = UnityEngine.Random.value * 360 - 180;
-			a = UnityEngine.Random.value * 360;
+			angle = UnityEngine.Random.value * 360;
 			this.spriteManager = spriteManager;
 			sprite = spriteManager.AddSprite(gameObject, 16, 16, spriteStart * 16, (spriteRow+1)*16, 16, 16);
 		}
