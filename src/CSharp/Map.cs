@@ -136,7 +136,7 @@ public class Map : MonoBehaviour
 		instance.particlesBeam.rndVelocity = new Vector3(3,3,0);
 		for(int i = 0; i < length; i ++)
 		{
-			float pos = (float)i / (float)length;
+			float pos = (float)i / length;
 			instance.particlesBeam.transform.position = start * (1-pos) + end * pos;
 			instance.particlesBeam.Emit(1);
 		}
@@ -328,7 +328,7 @@ public class Map : MonoBehaviour
 		if(!resetLevel) instance.AdjustPropToSavedData(prop);
 	}
 
-	public static void RemoveShip(Prop prop)
+	public static void RemoveProp(Prop prop)
 	{
 		props.Remove(prop);
 	}
@@ -430,12 +430,12 @@ public class Map : MonoBehaviour
 				Vector3 offset = Math.Point3OnCircle(angle + 
 					Math.PI2/ count* i, 2);
 				
-				GameObject debri = (GameObject)Instantiate(
+				GameObject wisp = (GameObject)Instantiate(
 					instance.prefabExplosionWisp, 
 					pos+offset * UnityEngine.Random.value * 2, 
 					Quaternion.identity);
 				
-				(debri.GetComponent(typeof(ExplosionWisp)) as ExplosionWisp).Setup(instance.particlesSmoke, 0.04f, 2, 0.5f, offset, 1);
+				(wisp.GetComponent(typeof(ExplosionWisp)) as ExplosionWisp).Setup(instance.particlesSmoke, 0.04f, 2, 0.5f, offset, 1);
 			}
 			
 			
@@ -624,14 +624,14 @@ public class Map : MonoBehaviour
 		}
 		else if(type == ShipType.AxisBomber)
 		{
-			GameObject gunship = (GameObject)Instantiate(instance.prefabShipAxisBomber, pos, Quaternion.identity);
-			gunship.SendMessage("Setup");
+			GameObject bomber = (GameObject)Instantiate(instance.prefabShipAxisBomber, pos, Quaternion.identity);
+			bomber.SendMessage("Setup");
 			Warp(pos, 20);
 		}
 		else if(type == ShipType.AxisBigBomber)
 		{
-			GameObject gunship = (GameObject)Instantiate(instance.prefabShipAxisBigBomber, pos, Quaternion.identity);
-			gunship.SendMessage("Setup");
+			GameObject bigBomber = (GameObject)Instantiate(instance.prefabShipAxisBigBomber, pos, Quaternion.identity);
+			bigBomber.SendMessage("Setup");
 			Warp(pos, 27);
 		}
 		else if(type == ShipType.AxisBattleShip)
@@ -642,8 +642,8 @@ public class Map : MonoBehaviour
 		}
 		else if(type == ShipType.AxisBattleFortress)
 		{
-			GameObject battleship = (GameObject)Instantiate(instance.prefabShipAxisBattleFortress, pos, Quaternion.identity);
-			battleship.SendMessage("Setup");
+			GameObject fortress = (GameObject)Instantiate(instance.prefabShipAxisBattleFortress, pos, Quaternion.identity);
+			fortress.SendMessage("Setup");
 			Warp(pos, 50);
 		}
 		else if(type == ShipType.AxisDeathstar)
