@@ -96,7 +96,6 @@ public class Character : MonoBehaviour {
 		counter += deltaTime;
 		
 		RaycastHit rch;
-		Ray ray = new Ray(transform.position, Vector3.down);
 		if (Physics.Raycast(new Ray(transform.position + Vector3.right * 3.6f, Vector3.down), out rch, 9, groundLayer))
 		{
 			if (body.velocity.y<=0) {
@@ -270,8 +269,6 @@ public class Character : MonoBehaviour {
 			if (action != ActionType.Jump) {
 				Vector3 movement = direction.normalized;
 				RaycastHit hitForward;
-				Ray rayForward;
-				rayForward = new Ray(transform.position, direction.normalized);
 				if (!Physics.Raycast(new Ray(transform.position + Vector3.down * 7 , movement), out hitForward, 6, groundLayer)){
 					if (action != ActionType.Walk) {
 						frame = 0;
@@ -286,7 +283,7 @@ public class Character : MonoBehaviour {
 					body.AddForce(new Vector3(direction.x - body.velocity.x,0,0) * Time.deltaTime * 1000);
 					playerControlled = true;
 				} else {
-					if (!Physics.Raycast(new Ray(transform.position + Vector3.down * (3) , movement), out hitForward, 6, groundLayer)) {
+					if (!Physics.Raycast(new Ray(transform.position + Vector3.down * 3 , movement), out hitForward, 6, groundLayer)) {
 						body.AddForce(new Vector3((direction.x - body.velocity.x)/10,5,0) * Time.deltaTime * 1000);
 						playerControlled = true;	
 						action = ActionType.Walk;
@@ -295,9 +292,7 @@ public class Character : MonoBehaviour {
 			} else {
 				Vector3 movement = direction.normalized;
 				RaycastHit hitForward;
-				Ray rayForward;
-				rayForward = new Ray(transform.position, direction.normalized);
-				if (!Physics.Raycast(new Ray(transform.position + Vector3.down * (7), movement), out hitForward, 6, groundLayer)){
+				if (!Physics.Raycast(new Ray(transform.position + Vector3.down * 7, movement), out hitForward, 6, groundLayer)){
 					if (direction.x > 0) {		
 						sprite.SetSizeXZ(spriteSize,spriteSize);
 					} else {
@@ -305,7 +300,7 @@ public class Character : MonoBehaviour {
 					}
 					body.AddForce(new Vector3(direction.x - body.velocity.x,0,0) * Time.deltaTime * 1000);
 				} else {
-					if (!Physics.Raycast(new Ray(transform.position + Vector3.down * (3) , movement), out hitForward, 6, groundLayer)) {
+					if (!Physics.Raycast(new Ray(transform.position + Vector3.down * 3 , movement), out hitForward, 6, groundLayer)) {
 						body.AddForce(new Vector3((direction.x - body.velocity.x)/10,4,0) * Time.deltaTime * 1000);
 					}
 				}
