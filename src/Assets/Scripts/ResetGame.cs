@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class ResetGame : MonoBehaviour
 {
-    public ResetGame()
-    {
-    }
-
     private void Start()
     {
         PlayerPrefs.SetInt("_CUR_LEVEL_NUM",1);
