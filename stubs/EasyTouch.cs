@@ -6,15 +6,15 @@ public class Gesture { }
 
 public static class EasyButton
 {
-	public delegate void ButtonHandler(string buttonName, int iF);
+	public delegate void ButtonHandler(string buttonName, int direction);
 
 	public static event ButtonHandler On_ButtonDown;
 	public static event ButtonHandler On_ButtonPress;
 	public static event ButtonHandler On_ButtonUp;
 
-	public static void Down(string buttonName, int iF) => On_ButtonDown?.Invoke(buttonName, iF);
-	public static void Press(string buttonName, int iF) => On_ButtonPress?.Invoke(buttonName, iF);
-	public static void Up(string buttonName, int iF) => On_ButtonUp?.Invoke(buttonName, iF);
+	public static void Down(string buttonName, int direction) => On_ButtonDown?.Invoke(buttonName, direction);
+	public static void Press(string buttonName, int direction) => On_ButtonPress?.Invoke(buttonName, direction);
+	public static void Up(string buttonName, int direction) => On_ButtonUp?.Invoke(buttonName, direction);
 }
 
 public static class EasyTouch

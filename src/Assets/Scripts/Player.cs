@@ -28,7 +28,7 @@ public class Player : MonoBehaviour
     private bool dragging;
     public LineRenderer draggingLine;
 
-    //ONsCreen Content
+    // on-screen content
     public GUIContent styleButtonContent;
     public GUIStyle styleButtonExit;
     public GUIStyle styleButtonPause;
@@ -47,7 +47,7 @@ public class Player : MonoBehaviour
     public Fire prefabFire;
     public static bool canUseElevator;
 
-    private float mDefaultFieldOfView = 60.0f;
+    private float mDefaultOrthographicSize = 60.0f;
     public Camera mainCamera;
 
     private void ProcessCamera()
@@ -56,11 +56,11 @@ public class Player : MonoBehaviour
         int height = Screen.height;
         float defaultAspectRatio = 16.0f / 9.0f;
         float aspectRatio = (((float)width) / height);
-        float newFieldOfView = (mDefaultFieldOfView * defaultAspectRatio) / aspectRatio;
+        float newOrthographicSize = (mDefaultOrthographicSize * defaultAspectRatio) / aspectRatio;
         Camera[] cameras = GetComponentsInChildren<Camera>();
         for (int i = 0; i < cameras.Length; i++)
         {
-            cameras[i].orthographicSize = newFieldOfView;
+            cameras[i].orthographicSize = newOrthographicSize;
         }
     }
 
@@ -164,16 +164,16 @@ public class Player : MonoBehaviour
         right = false;
     }
 	
-    void On_ButtonPress(string buttonName, int iF)
+    void On_ButtonPress(string buttonName, int direction)
     {
         if(buttonName.Equals("Move"))
         {
-            if (iF==-1)
+            if (direction==-1)
             {
                 right = false;
                 left = true;
             }
-            else if (iF==1)
+            else if (direction==1)
             {
                 left = false;
                 right = true;
@@ -181,7 +181,7 @@ public class Player : MonoBehaviour
         }
     }
 	
-    void On_ButtonDown(string buttonName, int iF)
+    void On_ButtonDown(string buttonName, int direction)
     {
         if(buttonName.Equals("Jump"))
         {
@@ -209,12 +209,12 @@ public class Player : MonoBehaviour
         }
         else if(buttonName.Equals("Move"))
         {
-            if (iF == -1)
+            if (direction == -1)
             {
                 right = false;
                 left = true;
             }
-            else if (iF == 1)
+            else if (direction == 1)
             {
                 left = false;
                 right = true;
@@ -222,7 +222,7 @@ public class Player : MonoBehaviour
         }
     }
 	
-    void On_ButtonUp(string buttonName, int iF)
+    void On_ButtonUp(string buttonName, int direction)
     {
         if(buttonName.Equals("Jump"))
         {
@@ -233,11 +233,11 @@ public class Player : MonoBehaviour
         }
         else if (buttonName.Equals("Move"))
         {
-            if (iF==-1)
+            if (direction==-1)
             {
                 left = false;
             }
-            else if (iF==1)
+            else if (direction==1)
             {
                right = false;
             }
