@@ -55,7 +55,7 @@ public class Player : MonoBehaviour
         int width = Screen.width;
         int height = Screen.height;
         float defaultAspectRatio = 16.0f / 9.0f;
-        float aspectRatio = (((float)width) / height);
+        float aspectRatio = (float)width / height;
         float newOrthographicSize = (mDefaultOrthographicSize * defaultAspectRatio) / aspectRatio;
         Camera[] cameras = GetComponentsInChildren<Camera>();
         for (int i = 0; i < cameras.Length; i++)
